@@ -78,9 +78,8 @@ namespace WebSupergoo.ABCUpload6
         public void GetRezByID(uint inType, ushort inID, 
 			out int outData, out int outLen)
         {
-            // Index of the last byte. The bounds checks below compare end offsets against it,
-            // which is one stricter than the length.
-            int streamEnd = (int) mStream.Length - 1;
+            // The bounds checks below compare end offsets against the length.
+            int streamEnd = (int) mStream.Length;
 
             int  typeCount, refCount = 0;
             int  typeIter, refIter;
@@ -107,7 +106,7 @@ namespace WebSupergoo.ABCUpload6
                 if (mRTL.restype == inType)
                 {
                     // found target type, init our res ref iterator
-                    mRFL.SetData(mStream, mRTL.offset + mRTL.referencelist_offset - 4);
+                    mRFL.SetData(mStream, mMap.offset + mMap.resourcetypelist_offset + mRTL.referencelist_offset);
                     refCount = mRTL.numres_zbased + 1;
                     break;
                 }
@@ -246,9 +245,8 @@ namespace WebSupergoo.ABCUpload6
 				
 				inStream.Position = offset + 4;
 				attr_data_offset = inStream.GetMacLONG();
-				// The low 24 bits hold the data offset. Shifting left by 8 moves it up; for
-				// example, a raw value 0x00000010 becomes 0x1000.
-				attr_data_offset = (attr_data_offset & 0x00ffffff) << 8 ;
+				// The low 24 bits hold the data offset.
+				attr_data_offset = attr_data_offset & 0x00ffffff;
 			}
 		}
 
@@ -261,7 +259,7 @@ namespace WebSupergoo.ABCUpload6
 
 			public void SetData(SuperStream inStream, int inOffset)
 			{
-				size = 8;
+				size = 4;
 				offset = inOffset;
 
 				inStream.Position = offset;			
