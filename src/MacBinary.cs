@@ -192,8 +192,8 @@ namespace WebSupergoo.ABCUpload6
 			int offset = GetRezFork(); 
 			int length = mRezLen;
 
-			// valid offset & length bounds
-			if ((offset < 0) || (length < 0)) offset = length = 0;
+			// valid offset & length bounds; offset 0 means the rez fork wasn't found
+			if ((offset <= 0) || (length < 0)) offset = length = 0;
 
 			return new SuperStream((SubStream)mStream, offset, length);
 		}

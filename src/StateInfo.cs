@@ -387,9 +387,10 @@ internal class StateInfo{
           // Zero span, as with a single slot or an unfilled ring, leaves the rate at zero.
           if( dataSpan > 0 ){
 
-               bytesUsed = 0;
+               // The oldest slot's bytes came before the span starts, so they are left out.
+               bytesUsed = - mDataSize[j];
 
-               // Sums every slot, including the oldest, over the time from oldest to newest.
+               // Sums the slots after the oldest, over the time from oldest to newest.
                for( j = 0, i = mDataSize.Length; j < i; j++ ){
 
                     bytes = mDataSize[j];

@@ -31,6 +31,11 @@ namespace Backend.Tests
 			Assert.False(TestFiles.Decode(file, "text/plain").IsOK());
 			Assert.False(TestFiles.Decode(new byte[100], "application/x-macbinary").IsOK());
 
+			// a resource fork that isn't one is not handed on
+			MacBinary plain = TestFiles.Decode(TestFiles.MacBinary("TEXT", "ttxt", 0, 0, new byte[10], Encoding.ASCII.GetBytes("not a resource fork")), "");
+			Assert.False(plain.IsOK());
+			Assert.Equal(0, plain.RezStream.Length);
+
 			// a resource fork longer than the file, then a negative data fork length
 			file[87] = 0x7F;
 			Assert.False(TestFiles.Decode(file, "application/x-macbinary").IsOK());

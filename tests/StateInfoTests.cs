@@ -42,7 +42,8 @@ namespace Backend.Tests
 		[Fact]
 		public void CurrentSpeedSpansTheRingOfSlots()
 		{
-			// 32768-byte chunks give two slots: after three updates they hold the last two
+			// 32768-byte chunks give two slots: after three updates they hold the last two, and the
+			// newer one's bytes came within their span
 			StateInfo state = new StateInfo(1, "", 32768);
 			state.SetState(1000, 10000);
 			Thread.Sleep(20);
@@ -51,7 +52,7 @@ namespace Backend.Tests
 			Thread.Sleep(110);
 			state.SetState(6000, 10000);
 			span.Stop();
-			Assert.InRange(state.BytesPerSecondCurrent(), 5000 / span.Elapsed.TotalSeconds, 5000 / 0.1);
+			Assert.InRange(state.BytesPerSecondCurrent(), 3000 / span.Elapsed.TotalSeconds, 3000 / 0.1);
 
 			StateInfo single = new StateInfo(1, "", 65536);
 			single.SetState(1000, 10000);
