@@ -182,7 +182,7 @@ namespace WebSupergoo.ABCUpload6
 			if ((offset < 0) || (length < 0)) offset = length = 0;
 
 			// Negative header values collapse to an empty substream instead of throwing.
-			return new SuperStream((SubStream)mStream, offset, length);
+			return new SuperStream(mStream, offset, length);
 		}
 
 		
@@ -195,7 +195,7 @@ namespace WebSupergoo.ABCUpload6
 			// valid offset & length bounds; offset 0 means the rez fork wasn't found
 			if ((offset <= 0) || (length < 0)) offset = length = 0;
 
-			return new SuperStream((SubStream)mStream, offset, length);
+			return new SuperStream(mStream, offset, length);
 		}
 
 		
@@ -219,7 +219,7 @@ namespace WebSupergoo.ABCUpload6
 
 			// test data at a padded location just after the end of the data stream
 			rezpos = mDataFork + mDataLen + mPadding;
-			rez.SetData(new SuperStream((SubStream)mStream, rezpos, mRezLen));
+			rez.SetData(new SuperStream(mStream, rezpos, mRezLen));
 			if (rez.IsOK()) return rezpos;
 
 			// test data at an unpadded location just after the end of the data stream
@@ -230,7 +230,7 @@ namespace WebSupergoo.ABCUpload6
 			if (len > Length - 128 - mDataLen) len = Length - 128 - mDataLen;
 
 			for (indent = 1; indent <= len; indent++) {
-				rez.SetData(new SuperStream((SubStream)mStream, rezpos, mRezLen));
+				rez.SetData(new SuperStream(mStream, rezpos, mRezLen));
 				if (rez.IsOK()) return rezpos;
 				rezpos++;
 			}
