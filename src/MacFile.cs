@@ -118,8 +118,7 @@ namespace WebSupergoo.ABCUpload6
 		// writes the data fork to the given path
 		protected void SaveData(string inPath)
 		{
-			string path = inPath;
-			FileUtils.WriteDataToFile(path, mOverwrite, mMacBinary.DataStream);
+			FileUtils.WriteDataToFile(inPath, mOverwrite, mMacBinary.DataStream);
 		}
 
 		/*
