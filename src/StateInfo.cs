@@ -36,7 +36,7 @@ internal class StateInfo{
      ){
 
           int    i;
-          int    mDataSlots;
+          int    dataSlots;
 
           //++mID
         
@@ -77,21 +77,21 @@ internal class StateInfo{
 
           //++mDataTime
         
-          mDataSlots = 1;
+          dataSlots = 1;
 
           if( inChunkSize > 0
                && inChunkSize < 65536
           ){
                // A 65536 ring window split into chunk-sized slots, so 8192-byte chunks give 8
                // slots; a size of zero, negative or 65536 and up leaves a single slot.
-               mDataSlots = 65536 / inChunkSize;
+               dataSlots = 65536 / inChunkSize;
           }
 
           mDataIndex = 0;
           
-          mDataTime  = new DateTime[mDataSlots];
+          mDataTime  = new DateTime[dataSlots];
 
-          for( i = 0; i < mDataSlots; i++ ){
+          for( i = 0; i < dataSlots; i++ ){
 
                // All slots start at the creation time, so the speed window has no span until the
                // ring has filled.
@@ -100,9 +100,9 @@ internal class StateInfo{
 
           //++mDataSize
         
-          mDataSize  = new int[mDataSlots];
+          mDataSize  = new int[dataSlots];
 
-          for( i = 0; i < mDataSlots; i++ ){
+          for( i = 0; i < dataSlots; i++ ){
 
                mDataSize[i] = 0;
           }
@@ -330,22 +330,22 @@ internal class StateInfo{
 
      public double BytesPerSecondAverage(){
 
-          double bytesPerMS;
+          double bytesPerSecond;
           
           double elapsedSeconds;
           
-          bytesPerMS = 0;
+          bytesPerSecond = 0;
 
           // Reading ElapsedMS also touches the entry.
           elapsedSeconds = ElapsedMS / 1000;
 
           if( elapsedSeconds > 0 ){
 
-               // Despite the variable name the value is bytes per second over the whole upload.
-               bytesPerMS = mBytesDone / elapsedSeconds;
+               // Bytes per second over the whole upload.
+               bytesPerSecond = mBytesDone / elapsedSeconds;
           }
           
-          return bytesPerMS;
+          return bytesPerSecond;
      }
 
 
