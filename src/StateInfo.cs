@@ -300,7 +300,7 @@ internal class StateInfo{
           }
           else if( mBytesTotal > 0 ){
 
-               result = (double)mBytesDone / (double)mBytesTotal * 95;
+               result = (double)mBytesDone / mBytesTotal * 95;
           }
           
           // Truncated to a whole number although the return type is double.
@@ -321,7 +321,7 @@ internal class StateInfo{
 
                // Assumes a constant rate: 250 of 1000 bytes after 2000 ms gives 4 * 2000 - 2000 =
                // 6000 ms left, returned as 6 seconds.
-               timeLeft = (double)mBytesTotal / (double)mBytesDone * elapsedMS - elapsedMS;
+               timeLeft = (double)mBytesTotal / mBytesDone * elapsedMS - elapsedMS;
           }
           
           return timeLeft / 1000;
