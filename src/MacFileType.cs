@@ -149,11 +149,11 @@ namespace WebSupergoo.ABCUpload6
 		/// </summary>
 		private static string InferFileTypeHW(uint inType, uint inCreator)
 		{
-			foreach (FileTypeEntry i in FileTypes)
+			foreach (FileTypeEntry entry in FileTypes)
 			{
-				bool type_match    = (i.type == inType)    || (i.type == BlankType);
-				bool creator_match = (i.creator == inCreator) || (i.creator == BlankType);
-				if (type_match) if (creator_match) return i.xt;
+				bool type_match    = (entry.type == inType)    || (entry.type == BlankType);
+				bool creator_match = (entry.creator == inCreator) || (entry.creator == BlankType);
+				if (type_match) if (creator_match) return entry.xt;
 			}
 			return "";
 		}
@@ -252,12 +252,12 @@ namespace WebSupergoo.ABCUpload6
 		/// </summary>
 		private static void AddEntry(ArrayList inList, string inType, string inCreator, string inXt, string inDesc)
 		{
-			FileTypeEntry i = new FileTypeEntry();
-			i.type = SuperStream.StringToOSType(inType);
-			i.creator = SuperStream.StringToOSType(inCreator);
-			i.xt = inXt;
-			i.desc = inDesc;
-			inList.Add(i);
+			FileTypeEntry entry = new FileTypeEntry();
+			entry.type = SuperStream.StringToOSType(inType);
+			entry.creator = SuperStream.StringToOSType(inCreator);
+			entry.xt = inXt;
+			entry.desc = inDesc;
+			inList.Add(entry);
 		}
 
 	}
