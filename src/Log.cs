@@ -8,7 +8,7 @@ namespace WebSupergoo.ABCUpload6
 	/// </summary>
 	internal class Log
 	{
-		private static Hashtable mMessages = new Hashtable();
+		private static Hashtable sMessages = new Hashtable();
 
 
 		/// <summary>
@@ -16,9 +16,9 @@ namespace WebSupergoo.ABCUpload6
 		/// </summary>
 		public static void UniqueError(string inMessage)
 		{
-			lock (mMessages.SyncRoot) {
-				if (mMessages.Contains(inMessage)) return;
-				mMessages[inMessage] = true;
+			lock (sMessages.SyncRoot) {
+				if (sMessages.Contains(inMessage)) return;
+				sMessages[inMessage] = true;
 			}
 			Trace.TraceError(inMessage);
 		}
