@@ -11,7 +11,7 @@ namespace Backend.Tests
 	/// </summary>
 	public class Host : MarshalByRefObject
 	{
-		private static Lazy<Host> mHost = new Lazy<Host>(() => (Host) ApplicationHost.CreateApplicationHost(typeof(Host), "/",
+		private static Lazy<Host> sHost = new Lazy<Host>(() => (Host) ApplicationHost.CreateApplicationHost(typeof(Host), "/",
 			Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'))));
 
 
@@ -20,7 +20,7 @@ namespace Backend.Tests
 		/// </summary>
 		public static T Run<T>(Func<T> inJob)
 		{
-			return (T) mHost.Value.Call(inJob);
+			return (T) sHost.Value.Call(inJob);
 		}
 
 		public object Call(Delegate inJob)
